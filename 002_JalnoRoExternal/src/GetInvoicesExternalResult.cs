@@ -1,0 +1,14 @@
+using JalnoRo.External.Models;
+using JalnoRo.External.Models.Enums;
+
+namespace JalnoRo.External
+{
+    /// <summary>
+    /// Same fields as the status result plus the invoice XML, so status handling code also accepts
+    /// these results.
+    /// </summary>
+    public class GetInvoicesExternalResult : GetInvoiceStatusExternalResult
+    {
+        public string InvoiceXml { get; set; }
+    }
+}
