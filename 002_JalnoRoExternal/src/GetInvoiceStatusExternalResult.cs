@@ -1,5 +1,4 @@
 using JalnoRo.External.Models;
-using JalnoRo.External.Models.Enums;
 using System;
 
 namespace JalnoRo.External

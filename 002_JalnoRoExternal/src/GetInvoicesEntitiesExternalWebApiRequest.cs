@@ -1,4 +1,3 @@
-using JalnoRo.External.Models.Enums;
 using System;
 
 namespace JalnoRo.External

@@ -64,7 +64,7 @@ namespace JalnoRo.External
         /// Posts to GetInvoicesEntities; results come back as structured invoices with rows, VAT
         /// summaries and due dates, and nothing in them is decompressed.
         /// </summary>
-        public static GetInvoicesEntitiesExternalWebApiResponse GetInvoicesEntities(string token, GetInvoicesEntitiesExternalWebApiRequest request)
+        public static Models.GetInvoicesEntitiesExternalWebApiResponse GetInvoicesEntities(string token, GetInvoicesEntitiesExternalWebApiRequest request)
         {
             HttpClient client = new HttpClient();
             string apiBaseUrlExternal = ApiBaseUrlExternal();
@@ -76,13 +76,13 @@ namespace JalnoRo.External
             string requestString = JalnoRo.External.JsonSerializer.Serialize(request);
             StringContent requestContent = new StringContent(requestString, UTF8Encoding.UTF8, "application/json");
 
-            GetInvoicesEntitiesExternalWebApiResponse webApiResponse = new GetInvoicesEntitiesExternalWebApiResponse();
+            Models.GetInvoicesEntitiesExternalWebApiResponse webApiResponse = new Models.GetInvoicesEntitiesExternalWebApiResponse();
 
             try
             {
                 var response = client.PostAsync("GetInvoicesEntities", requestContent).Result;
                 string responseString = response.Content.ReadAsStringAsync().Result;
-                webApiResponse = JalnoRo.External.JsonSerializer.DeserializeJsonDatetimeSafe<GetInvoicesEntitiesExternalWebApiResponse>(responseString);
+                webApiResponse = JalnoRo.External.JsonSerializer.DeserializeJsonDatetimeSafe<Models.GetInvoicesEntitiesExternalWebApiResponse>(responseString);
                 webApiResponse.SetSuccessCheck();
             }
             catch (Exception ex)

@@ -1,0 +1,140 @@
+-- PostgreSQL schema for the views that InvoiceGenerator reads: one table each, behind a plain view
+-- (simple views accept INSERT, so an invoice can be put in through the views by hand).
+
+CREATE TABLE IF NOT EXISTS Fatture (
+    FatturaId text PRIMARY KEY,
+    FatturaFormatoTrasmissioneId text,
+    FatturaCodiceDestinatario text,
+    FatturaPecDestinatario text,
+    FatturaTipoDocumentoId text,
+    FatturaDivisaId text,
+    FatturaData date NOT NULL,
+    FatturaNumero text,
+    Causale text,
+    Altri126RiferimentoAmministrazione text,
+    FornitoreNazioneId text,
+    FornitorePartitaIva text,
+    FornitoreNazionePartitaIvaId text,
+    FornitoreCodiceFiscale text,
+    FornitoreAnagrafica text,
+    FornitoreRegimeFiscaleId text,
+    FornitoreIndirizzo text,
+    FornitoreCap text,
+    FornitoreLocalita text,
+    FornitoreProvincia text,
+    FornitoreNumeroRea text,
+    FornitoreCapitaleSociale numeric,
+    FornitoreStatoLiquidazioneId text,
+    ClienteNazioneId text,
+    ClientePartitaIva text,
+    ClienteNazionePartitaIvaId text,
+    ClienteCodiceFiscale text,
+    ClienteAnagrafica text,
+    ClienteIndirizzo text,
+    ClienteCap text,
+    ClienteLocalita text,
+    ClienteProvincia text,
+    IntermediarioPaese text,
+    IntermediarioCodice text,
+    IntermediarioCodiceFiscale text,
+    IntermediarioAnagrafica text,
+    SoggettoEmittente text,
+    FatturaRitenuta boolean NOT NULL DEFAULT false,
+    FatturaTipoRitenutaId text,
+    FatturaTotaleRitenuta numeric,
+    FatturaRitenutaPercentuale numeric,
+    FatturaCausalePagamentoId text,
+    FatturaMarcaDaBollo boolean NOT NULL DEFAULT false,
+    FatturaMarcaDaBolloImporto numeric,
+    FatturaRivalsa boolean NOT NULL DEFAULT false,
+    FatturaRivalsaInpsPercentuale numeric,
+    FatturaRivalsaImporto numeric,
+    FatturaRivalsaImponibile numeric,
+    FatturaCassa boolean NOT NULL DEFAULT false,
+    FatturaTipoCassaId text,
+    FatturaCassaProfessionistiPercentuale numeric,
+    FatturaCassaImporto numeric,
+    FatturaCassaImponibile numeric,
+    FatturaEnasarco boolean NOT NULL DEFAULT false,
+    FatturaEnasarcoPercentuale numeric,
+    FatturaEnasarcoImporto numeric,
+    FatturaEnasarcoImponibile numeric,
+    FatturaTotaleFattura numeric NOT NULL DEFAULT 0,
+    FatturaArrotondamento numeric,
+    FatturaCausaleTrasporto text,
+    FatturaColli integer,
+    FatturaModalitaPagamentoId text,
+    FatturaBanca text,
+    FatturaIban text,
+    FatturaAbi text,
+    FatturaCab text,
+    FatturaBic text,
+    FatturaPesoLordo numeric,
+    FatturaUnitaMisuraPeso text,
+    FatturaTrasporto text,
+    FatturaAspetto text
+);
+CREATE OR REPLACE VIEW vwFatture AS SELECT * FROM Fatture;
+
+CREATE TABLE IF NOT EXISTS FattureRighe (
+    RigaId text,
+    FatturaId text,
+    NumeroRiga integer,
+    NaturaId text,
+    Codice text,
+    Descrizione text,
+    Opzioni text,
+    Quantita numeric,
+    Um text,
+    PrezzoUnitario numeric,
+    Sconto numeric,
+    Sconto2 numeric,
+    TestaSconto numeric,
+    TestaSconto2 numeric,
+    SpesaAccessoria boolean NOT NULL DEFAULT false,
+    PrezzoImponibile numeric,
+    PrezzoTotale numeric,
+    AliquotaIva numeric,
+    ArticoloNonImponibile boolean NOT NULL DEFAULT false,
+    EsenteRitenuta boolean,
+    IntentoRiferimentoData date,
+    IntentoRiferimentoTesto text
+);
+CREATE OR REPLACE VIEW vwFattureRighe AS SELECT * FROM FattureRighe;
+
+CREATE TABLE IF NOT EXISTS FattureIva (
+    IvaId text,
+    FatturaId text,
+    NaturaId text,
+    Aliquota numeric NOT NULL DEFAULT 0,
+    SpeseAccessorie numeric,
+    ImponibileImporto numeric NOT NULL DEFAULT 0,
+    Imposta numeric NOT NULL DEFAULT 0,
+    Arrotondamento numeric,
+    TipoEsigibilitaIvaId text,
+    TipoIva text,
+    DescrizioneIva text
+);
+CREATE OR REPLACE VIEW vwFattureIva AS SELECT * FROM FattureIva;
+
+CREATE TABLE IF NOT EXISTS FattureScadenze (
+    ScadenzaId text,
+    FatturaId text,
+    DataScadenza date,
+    ImportoScadenza numeric
+);
+CREATE OR REPLACE VIEW vwFattureScadenze AS SELECT * FROM FattureScadenze;
+
+CREATE TABLE IF NOT EXISTS FattureDocumentiCollegati (
+    DocumentoCollegatoId text,
+    FatturaId text,
+    TipoDocumentoCollegatoId text,
+    RiferimentoNumeroLinea text,
+    IdDocumento text,
+    Data date,
+    NumItem text,
+    CodiceCommessaConvenzione text,
+    CodiceCIG text,
+    CodiceCUP text
+);
+CREATE OR REPLACE VIEW vwFattureDocumentiCollegati AS SELECT * FROM FattureDocumentiCollegati;
