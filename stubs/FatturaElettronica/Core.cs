@@ -101,7 +101,7 @@ namespace FatturaElettronica.Core
             if (type == typeof(byte[]))
                 return Convert.FromBase64String(element.Value);
             if (type == typeof(DateTime))
-                return DateTime.ParseExact(element.Value, "yyyy-MM-dd", CultureInfo.InvariantCulture);
+                return DateTime.ParseExact(element.Value, "yyyy-MM-dd", CultureInfo.InvariantCulture, DateTimeStyles.AssumeUniversal | DateTimeStyles.AdjustToUniversal);
             return Convert.ChangeType(element.Value, type, CultureInfo.InvariantCulture);
         }
     }

@@ -18,6 +18,7 @@ namespace Absolute.FatturaElettronica.Services
     public interface IVatFinderServiceExternal
     {
         [OperationContract(Name = "checkVat")]
+        [XmlSerializerFormat]
         VatFinderResponseMessage CheckVat(VatFinderMessageRequest request);
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Configuration;
 using System.ServiceModel;
 using System.ServiceModel.Channels;
 using System.Xml.Serialization;
@@ -36,10 +37,14 @@ namespace Absolute.FatturaElettronica.Services
             };
 
             var requestMessage = new VatFinderMessageRequest { Request = request };
+            // The VatFinderServiceUrl app setting points the call elsewhere; without it the VIES address is used.
+            string serviceUrl = ConfigurationManager.AppSettings["VatFinderServiceUrl"];
+            if (string.IsNullOrEmpty(serviceUrl))
+                serviceUrl = wsUrl;
             // The call runs synchronously. A transport or fault error propagates to the caller and
             // is not turned into an empty response.
             WcfInvokerVatFinder<IVatFinderServiceExternal>.Invoke(
-                 wsUrl,
+                 serviceUrl,
                  external => { ret = external.CheckVat(requestMessage); });
             // A null message or body maps to an empty response, so callers never receive null from
             // this method.
@@ -61,6 +66,7 @@ namespace Absolute.FatturaElettronica.Services
     public class VatFinderMessageRequest
     {
         [MessageBodyMember(Namespace = "urn:ec.europa.eu:taxud:vies:services:checkVat:types", Name = "checkVat")]
+        [XmlElement(Namespace = "urn:ec.europa.eu:taxud:vies:services:checkVat:types")]
         public VatFinderRequest Request { get; set; }
     }
 
@@ -80,6 +86,7 @@ namespace Absolute.FatturaElettronica.Services
     public class VatFinderResponseMessage
     {
         [MessageBodyMember(Name = "checkVatResponse", Namespace = "urn:ec.europa.eu:taxud:vies:services:checkVat:types")]
+        [XmlElement(Namespace = "urn:ec.europa.eu:taxud:vies:services:checkVat:types")]
         public VatFinderResponse Response { get; set; }
     }
 

@@ -1,0 +1,24 @@
+using System;
+using System.IO;
+
+namespace Tests
+{
+    /// <summary>
+    /// Starts the stand-in servers once, where App.config's JalnoRoApiBaseUrl and VatFinderServiceUrl point,
+    /// with a copy of the VIES register that tests may add to.
+    /// </summary>
+    public static class Servers
+    {
+        public const string Token = "test-token";
+        public static readonly string RegisterFile = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + "-register.txt");
+
+        private static readonly Lazy<bool> started = new Lazy<bool>(() =>
+        {
+            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "vies-register.txt"), RegisterFile);
+            StandIn.Program.Start("http://127.0.0.1:18091/", Token, RegisterFile);
+            return true;
+        });
+
+        public static void Start() => _ = started.Value;
+    }
+}
