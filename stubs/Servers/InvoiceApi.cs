@@ -43,14 +43,18 @@ namespace StandIn
                         if (status == null)
                             return JalnoRo.External.JsonSerializer.Serialize(ExternalWebApiResponseHelper.CreateError("NOTFOUND", "Fattura non trovata: " + statusRequest.InvoiceId));
                         var statusResponse = ExternalWebApiResponseHelper.CreateSuccess<JalnoRo.External.Models.GetInvoiceStatusExternalWebApiResponse>();
-                        statusResponse.Results.AddRange(status.Select(el => new JalnoRo.External.Models.GetInvoiceStatusExternalResult
+                        foreach (var el in status)
                         {
-                            IdFattura = el.Result.IdFattura,
-                            IdStatoSpedizione = el.Result.IdStatoSpedizione,
-                            StatoSpedizione = el.Result.StatoSpedizione,
-                            StatoFattura = el.Result.StatoFattura
-                        }));
-                        statusResponse.Results.ForEach(el => el.CopySdiForwarderDataFrom(status.Single(s => s.Result.IdFattura == el.IdFattura).Result));
+                            var result = new JalnoRo.External.Models.GetInvoiceStatusExternalResult
+                            {
+                                IdFattura = el.Result.IdFattura,
+                                IdStatoSpedizione = el.Result.IdStatoSpedizione,
+                                StatoSpedizione = el.Result.StatoSpedizione,
+                                StatoFattura = el.Result.StatoFattura
+                            };
+                            result.CopySdiForwarderDataFrom(el.Result);
+                            statusResponse.Results.Add(result);
+                        }
                         return JalnoRo.External.JsonSerializer.Serialize(statusResponse);
                     case "GetInvoices":
                         var invoicesRequest = JalnoRo.External.JsonSerializer.Deserialize<GetInvoicesRequest>(body);
