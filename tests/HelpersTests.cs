@@ -78,13 +78,13 @@ namespace JalnoRo.External.Tests
         [Fact]
         public void ForwarderDataIsCopiedWholeAndListedWithoutFileName()
         {
-            var from = new GetInvoicesExternalResult { SdiForwarderName = "F", SdiForwarderIdUpload = "U", NomeFileSdi = "IT1_00001.xml", SdiForwarderDataTrasmissione = new DateTime(2026, 1, 2, 15, 4, 5) };
+            var from = new GetInvoicesExternalResult { SdiForwarderName = "F", SdiForwarderIdUpload = "U", NomeFileSdi = "IT1_00001.xml", SdiForwarderDataTrasmissione = new DateTime(2026, 1, 2, 15, 4, 5, DateTimeKind.Utc) };
             var to = new SendInvoiceExternalWebApiResponse { SdiForwarderKey = "old" };
             to.CopySdiForwarderDataFrom(from);
             Assert.Null(to.SdiForwarderKey);
             Assert.Equal("IT1_00001.xml", to.NomeFileSdi);
             string text = to.ToSdiForwarderString();
-            Assert.Contains("SdiForwarderDataTrasmissione:02/01/2026 03:04:05.000 UTC", text);
+            Assert.Contains("SdiForwarderDataTrasmissione:02/01/2026 15:04:05.000 UTC", text);
             Assert.Contains("SdiForwarderIdUpload:U", text);
             Assert.DoesNotContain("IT1_00001.xml", text);
             Assert.Contains("SdiForwarderDataTrasmissione:none", new SendInvoiceExternalWebApiResponse().ToSdiForwarderString());

@@ -43,6 +43,8 @@ namespace Absolute.FatturaElettronica.Tests
             Assert.True(FatturaElettronicaHelper.CheckFornitore(response.Xml, "IT", "01234567897", "X"));
             Assert.True(FatturaElettronicaHelper.CheckCliente(response.Xml, "IT", "09876543217", "X"));
             Assert.False(FatturaElettronicaHelper.CheckCliente(response.Xml, "IT", "01234567897", "X"));
+            Assert.False(FatturaElettronicaHelper.CheckFornitore(response.Xml, "IT", "09876543217", null));
+            Assert.False(FatturaElettronicaHelper.CheckCliente(response.Xml, "IT", "01234567897", null));
 
             var body = XDocument.Parse(response.Xml).Root.Element("FatturaElettronicaBody");
             Assert.Equal(new[] { "Consulenza", "Bollo" }, Values(body, "DatiBeniServizi/DettaglioLinee/Descrizione"));
@@ -89,6 +91,22 @@ namespace Absolute.FatturaElettronica.Tests
             string id = Guid.NewGuid().ToString();
             Assert.Equal(1, helper.Execute("INSERT INTO vwFattureScadenze (ScadenzaId, FatturaId, ImportoScadenza) VALUES (@Id, 'ALTRA', 12.5)", null, new { Id = id }));
             Assert.Equal(12.5m, Assert.Single(helper.Query<FatturaScadenzaView>("SELECT * FROM vwFattureScadenze WHERE ScadenzaId = @Id", new { Id = id })).ImportoScadenza);
+        }
+
+        [Fact]
+        public void FailedStatementGivesItsConnectionBack()
+        {
+            Assert.Equal("refused 1", global::Tests.Domains.Run("<appSettings><add key=\"MainConnectionString\" value=\"Main\" /></appSettings><connectionStrings>" +
+                "<add name=\"Main\" connectionString=\"Host=127.0.0.1;Port=54329;Username=postgres;Database=postgres;Maximum Pool Size=1;Timeout=3\" /></connectionStrings>", InsertTwiceThenQuery));
+        }
+
+        private static void InsertTwiceThenQuery()
+        {
+            var helper = new DirectDapperHelper<NpgsqlConnection>();
+            string failure = "none";
+            try { helper.Execute("INSERT INTO vwFatture (FatturaId) VALUES (@Id)", null, new { Id = Sample }); }
+            catch (PostgresException) { failure = "refused"; }
+            AppDomain.CurrentDomain.SetData("answer", failure + " " + helper.Query<FatturaView>("SELECT * FROM vwFatture WHERE FatturaId = @Id", new { Id = Sample }).Count());
         }
 
         [Fact]

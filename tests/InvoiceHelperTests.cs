@@ -61,12 +61,7 @@ namespace JalnoRo.External.Tests
         [Fact]
         public void NoServerGivesTheErrorEntryWithItsCode()
         {
-            string config = Path.GetTempFileName();
-            File.WriteAllText(config, "<configuration><appSettings><add key=\"JalnoRoApiBaseUrl\" value=\"http://127.0.0.1:1/Api/\" /></appSettings></configuration>");
-            var domain = AppDomain.CreateDomain("no-server", null, new AppDomainSetup { ApplicationBase = AppDomain.CurrentDomain.BaseDirectory, ConfigurationFile = config });
-            domain.DoCallBack(CallWithoutServer);
-            Assert.Equal("GEN GIG True", domain.GetData("answer"));
-            AppDomain.Unload(domain);
+            Assert.Equal("GEN GIG True", global::Tests.Domains.Run(global::Tests.Domains.ApiSettings("http://127.0.0.1:1/Api/"), CallWithoutServer));
         }
 
         private static void CallWithoutServer()
@@ -74,6 +69,39 @@ namespace JalnoRo.External.Tests
             var sent = InvoiceHelper.TransmitInvoice("t", "<a/>");
             var entities = InvoiceHelper.GetInvoicesEntities("t", new GetInvoicesEntitiesExternalWebApiRequest());
             AppDomain.CurrentDomain.SetData("answer", $"{sent.Errors.Single().Code} {entities.Errors.Single().Code} {entities.ErrorComplete.Length > 2}");
+        }
+
+        [Fact]
+        public void EmptyAnswerIsAnErrorEntry()
+        {
+            global::Tests.Servers.StartEmptyBody();
+            Assert.Equal("GEN GEN GIG GIG", global::Tests.Domains.Run(global::Tests.Domains.ApiSettings(global::Tests.Servers.EmptyBodyUrl + "Api/"), CallWithEmptyAnswers));
+        }
+
+        private static void CallWithEmptyAnswers()
+        {
+            var date = new DateTime(2026, 12, 1);
+            var answers = new Models.ExternalWebApiResponse[]
+            {
+                InvoiceHelper.TransmitInvoice("t", "<a/>"),
+                InvoiceHelper.GetInvoiceStatus("t", "x", null),
+                InvoiceHelper.GetInvoices("t", new GetInvoicesExternalWebApiRequest { InvoiceFromDate = date }),
+                InvoiceHelper.GetInvoicesEntities("t", new GetInvoicesEntitiesExternalWebApiRequest { InvoiceFromDate = date, InvoiceToDate = date })
+            };
+            AppDomain.CurrentDomain.SetData("answer", string.Join(" ", answers.Select(el => el.IsValid ? "valid" : el.Errors.Single().Code)));
+        }
+
+        [Fact]
+        public void UnsetDatesEastOfUtcAreAnErrorEntry()
+        {
+            Assert.Equal("GIG GIG", global::Tests.Domains.Run(global::Tests.Domains.ApiSettings("http://127.0.0.1:1/Api/"), CallWithUnsetDates, "Europe/Rome"));
+        }
+
+        private static void CallWithUnsetDates()
+        {
+            var invoices = InvoiceHelper.GetInvoices("t", new GetInvoicesExternalWebApiRequest());
+            var entities = InvoiceHelper.GetInvoicesEntities("t", new GetInvoicesEntitiesExternalWebApiRequest());
+            AppDomain.CurrentDomain.SetData("answer", $"{invoices.Errors.Single().Code} {entities.Errors.Single().Code}");
         }
     }
 }

@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.Net;
+using System.Threading;
 
 namespace Tests
 {
@@ -20,5 +22,20 @@ namespace Tests
         });
 
         public static void Start() => _ = started.Value;
+
+        /// <summary>
+        /// A server at EmptyBodyUrl that answers every request with 200 and an empty body.
+        /// </summary>
+        public const string EmptyBodyUrl = "http://127.0.0.1:18093/";
+        private static readonly Lazy<bool> emptyStarted = new Lazy<bool>(() =>
+        {
+            var listener = new HttpListener();
+            listener.Prefixes.Add(EmptyBodyUrl);
+            listener.Start();
+            new Thread(() => { while (true) listener.GetContext().Response.Close(); }) { IsBackground = true }.Start();
+            return true;
+        });
+
+        public static void StartEmptyBody() => _ = emptyStarted.Value;
     }
 }

@@ -157,9 +157,8 @@ namespace Absolute.FatturaElettronica
             }
 
             // Matching the tax code alone is enough; otherwise country and VAT number must both
-            // match. Null on both sides counts as equal, so a missing tax code in the XML matches
-            // a null codiceFiscale argument.
-            return xmlLocalCodiceFiscale == codiceFiscale ||
+            // match. A null codiceFiscale argument matches no tax code, not even a missing one.
+            return (codiceFiscale != null && xmlLocalCodiceFiscale == codiceFiscale) ||
                    (xmlLocalIdNazione == idNazione && xmlLocalCodice == codicePartIva);
         }
 
@@ -201,8 +200,8 @@ namespace Absolute.FatturaElettronica
             }
 
             // Same rule as for the seller: the tax code alone is enough, or else country and VAT
-            // number must both match. Null equals null here as well.
-            return xmlLocalCodiceFiscale == codiceFiscale ||
+            // number must both match. A null codiceFiscale matches no tax code here as well.
+            return (codiceFiscale != null && xmlLocalCodiceFiscale == codiceFiscale) ||
                    (xmlLocalIdNazione == idNazione && xmlLocalCodice == codicePartIva);
         }
     }

@@ -179,7 +179,9 @@ namespace Absolute.FatturaElettronica
             fattura.FatturaElettronicaHeader.DatiTrasmissione.ProgressivoInvio = progressivoInvio;
             fattura.FatturaElettronicaHeader.DatiTrasmissione.IdTrasmittente.IdPaese = trasmittentePaese;
             fattura.FatturaElettronicaHeader.DatiTrasmissione.IdTrasmittente.IdCodice = trasmittenteCodice;
-            fattura.FatturaElettronicaHeader.DatiTrasmissione.FormatoTrasmissione = headInvoice.FatturaFormatoTrasmissioneId;
+            // Only a known code may replace the format that CreateInstance chose for the instance.
+            if (headInvoice.FatturaFormatoTrasmissioneId == "FPA12" || headInvoice.FatturaFormatoTrasmissioneId == "FPR12")
+                fattura.FatturaElettronicaHeader.DatiTrasmissione.FormatoTrasmissione = headInvoice.FatturaFormatoTrasmissioneId;
             fattura.FatturaElettronicaHeader.DatiTrasmissione.CodiceDestinatario = headInvoice.FatturaCodiceDestinatario;
             fattura.FatturaElettronicaHeader.DatiTrasmissione.PECDestinatario = headInvoice.FatturaPecDestinatario;
             fattura.FatturaElettronicaHeader.CedentePrestatore.DatiAnagrafici.IdFiscaleIVA.IdPaese = headInvoice.FornitoreNazionePartitaIvaId;

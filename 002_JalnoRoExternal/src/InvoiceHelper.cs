@@ -19,20 +19,20 @@ namespace JalnoRo.External
         /// </summary>
         public static GetInvoicesExternalWebApiResponse GetInvoices(string token, GetInvoicesExternalWebApiRequest request)
         {
-            HttpClient client = new HttpClient();
+            using HttpClient client = new HttpClient();
             string apiBaseUrlExternal = ApiBaseUrlExternal();
             client.BaseAddress = new Uri(apiBaseUrlExternal);
 
             client.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
             client.DefaultRequestHeaders.Add("token", token);
 
-            string requestString = JalnoRo.External.JsonSerializer.Serialize(request);
-            StringContent requestContent = new StringContent(requestString, UTF8Encoding.UTF8, "application/json");
-
             GetInvoicesExternalWebApiResponse webApiResponse = new GetInvoicesExternalWebApiResponse();
 
             try
             {
+                // Serializing can throw too: an unset date east of UTC falls below DateTime.MinValue.
+                string requestString = JalnoRo.External.JsonSerializer.Serialize(request);
+                StringContent requestContent = new StringContent(requestString, UTF8Encoding.UTF8, "application/json");
                 // Blocks on the task with Result; a failed send surfaces as an exception and lands
                 // in the catch below.
                 var response = client.PostAsync("GetInvoices", requestContent).Result;
@@ -52,6 +52,8 @@ namespace JalnoRo.External
             }
             catch (Exception ex)
             {
+                // An empty body deserializes to null, so a fresh response takes the entry.
+                webApiResponse = webApiResponse ?? new GetInvoicesExternalWebApiResponse();
                 // The exception message goes into LongText while ErrorComplete reads only
                 // ShortText, so this entry leaves ErrorComplete empty.
                 webApiResponse.Errors.Add(new ExternalErrorWebApi() { Code = "GIG", LongText = ex.Message });
@@ -66,20 +68,19 @@ namespace JalnoRo.External
         /// </summary>
         public static Models.GetInvoicesEntitiesExternalWebApiResponse GetInvoicesEntities(string token, GetInvoicesEntitiesExternalWebApiRequest request)
         {
-            HttpClient client = new HttpClient();
+            using HttpClient client = new HttpClient();
             string apiBaseUrlExternal = ApiBaseUrlExternal();
             client.BaseAddress = new Uri(apiBaseUrlExternal);
 
             client.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
             client.DefaultRequestHeaders.Add("token", token);
 
-            string requestString = JalnoRo.External.JsonSerializer.Serialize(request);
-            StringContent requestContent = new StringContent(requestString, UTF8Encoding.UTF8, "application/json");
-
             Models.GetInvoicesEntitiesExternalWebApiResponse webApiResponse = new Models.GetInvoicesEntitiesExternalWebApiResponse();
 
             try
             {
+                string requestString = JalnoRo.External.JsonSerializer.Serialize(request);
+                StringContent requestContent = new StringContent(requestString, UTF8Encoding.UTF8, "application/json");
                 var response = client.PostAsync("GetInvoicesEntities", requestContent).Result;
                 string responseString = response.Content.ReadAsStringAsync().Result;
                 webApiResponse = JalnoRo.External.JsonSerializer.DeserializeJsonDatetimeSafe<Models.GetInvoicesEntitiesExternalWebApiResponse>(responseString);
@@ -87,6 +88,7 @@ namespace JalnoRo.External
             }
             catch (Exception ex)
             {
+                webApiResponse = webApiResponse ?? new Models.GetInvoicesEntitiesExternalWebApiResponse();
                 // Unlike the other calls, the exception message is stored in ShortText, so it
                 // shows up in ErrorComplete.
                 webApiResponse.Errors.Add(new ExternalErrorWebApi() { Code = "GIG", ShortText = ex.Message });
@@ -100,7 +102,7 @@ namespace JalnoRo.External
         /// </summary>
         public static SendInvoiceExternalWebApiResponse TransmitInvoice(string token, string invoiceXml)
         {
-            HttpClient client = new HttpClient();
+            using HttpClient client = new HttpClient();
             string apiBaseUrlExternal = ApiBaseUrlExternal();
             client.BaseAddress = new Uri(apiBaseUrlExternal);
 
@@ -128,6 +130,7 @@ namespace JalnoRo.External
             }
             catch (Exception ex)
             {
+                webApiResponse = webApiResponse ?? new SendInvoiceExternalWebApiResponse();
                 webApiResponse.Errors.Add(new ExternalErrorWebApi() { Code = "GEN", LongText = ex.Message });
             }
 
@@ -162,7 +165,7 @@ namespace JalnoRo.External
         /// </summary>
         public static GetInvoiceStatusExternalWebApiResponse GetInvoiceStatus(string token, string invoiceId, string invoiceFromDate)
         {
-            HttpClient client = new HttpClient();
+            using HttpClient client = new HttpClient();
             string apiBaseUrlExternal = ApiBaseUrlExternal();
             client.BaseAddress = new Uri(apiBaseUrlExternal);
 
@@ -188,6 +191,7 @@ namespace JalnoRo.External
             }
             catch (Exception ex)
             {
+                webApiResponse = webApiResponse ?? new GetInvoiceStatusExternalWebApiResponse();
                 webApiResponse.Errors.Add(new ExternalErrorWebApi() { Code = "GEN", LongText = ex.Message });
             }
 

@@ -55,8 +55,11 @@ namespace JalnoRo.External
                 memoryStream.Position = 0;
                 using (var gZipStream = new GZipStream(memoryStream, CompressionMode.Decompress))
                 {
-                    // A single Read call, whose return value is not checked, fills the buffer.
-                    gZipStream.Read(buffer, 0, buffer.Length);
+                    // Read may return fewer bytes than asked, so it is called until the buffer is full
+                    // or the stream ends.
+                    int read = 0, count;
+                    while (read < buffer.Length && (count = gZipStream.Read(buffer, read, buffer.Length - read)) > 0)
+                        read += count;
                 }
 
                 return buffer;

@@ -48,14 +48,14 @@ namespace Absolute.FatturaElettronica.Dapper
         /// </summary>
         private static void InConnection(Action<IDbConnection, IDbTransaction> connectionProc, Boolean commit = false)
         {
-            var conn = CreateConnection();
+            using var conn = CreateConnection();
             if (conn == null)
                 return;
             conn.Open();
             using (var t = conn.BeginTransaction(IsolationLevel.ReadUncommitted))
             {
                 // If the action throws, the transaction is disposed without commit and the Close
-                // call below is skipped.
+                // call below is skipped; the connection is still disposed on the way out.
                 connectionProc(conn, t);
                 if (commit)
                 {

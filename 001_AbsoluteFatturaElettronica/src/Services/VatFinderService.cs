@@ -147,8 +147,18 @@ namespace Absolute.FatturaElettronica.Services
 
             client = myChannelFactory.CreateChannel();
 
-            // If the action throws, the Close calls below are skipped.
-            execute(client);
+            // If the action throws, the channel and the factory are aborted and the exception
+            // passes on; the Close calls below are then skipped.
+            try
+            {
+                execute(client);
+            }
+            catch
+            {
+                ((ICommunicationObject)client).Abort();
+                myChannelFactory.Abort();
+                throw;
+            }
 
             ((ICommunicationObject)client).Close();
             myChannelFactory.Close();

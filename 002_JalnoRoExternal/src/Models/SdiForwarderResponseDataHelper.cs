@@ -40,9 +40,9 @@ namespace JalnoRo.External.Models
         {
             StringBuilder sbData = new StringBuilder();
             sbData.AppendLine($"SdiForwarderName:{data.SdiForwarderName}");
-            // The format uses a 12-hour "hh" with no AM/PM marker, and "UTC" is literal text; the
-            // value itself is not converted.
-            sbData.AppendLine($"SdiForwarderDataTrasmissione:{(data.SdiForwarderDataTrasmissione.HasValue && data.SdiForwarderDataTrasmissione.HasValue ? data.SdiForwarderDataTrasmissione.Value.ToString("dd/MM/yyyy hh:mm:ss.fff UTC", System.Globalization.CultureInfo.InvariantCulture) : "none")}");
+            // The value is converted to UTC before it is printed with the 24-hour "HH" and the
+            // literal "UTC".
+            sbData.AppendLine($"SdiForwarderDataTrasmissione:{(data.SdiForwarderDataTrasmissione.HasValue && data.SdiForwarderDataTrasmissione.HasValue ? data.SdiForwarderDataTrasmissione.Value.ToUniversalTime().ToString("dd/MM/yyyy HH:mm:ss.fff UTC", System.Globalization.CultureInfo.InvariantCulture) : "none")}");
             sbData.AppendLine($"SdiForwarderIdFattura:{data.SdiForwarderIdFattura}");
             sbData.AppendLine($"SdiForwarderIdUpload:{data.SdiForwarderIdUpload}");
             sbData.AppendLine($"SdiForwarderKey:{data.SdiForwarderKey}");
