@@ -13,6 +13,7 @@ namespace Tests
         {
             string config = Path.GetTempFileName();
             File.WriteAllText(config, "<configuration>" + configuration + "</configuration>");
+            // This domain reads its zone now, so that tests running beside this one keep it while TZ is changed.
             _ = TimeZoneInfo.Local;
             string oldTimeZone = Environment.GetEnvironmentVariable("TZ");
             if (timeZone != null)
