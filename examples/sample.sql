@@ -1,4 +1,4 @@
--- One small sample invoice, put in through the views (run after 001_AbsoluteFatturaElettronica/sql/schema.sql).
+-- One small sample invoice, put in through the views (run after Absolute.FatturaElettronica/sql/schema.sql).
 DELETE FROM vwFattureRighe WHERE FatturaId = 'F2026-1';
 DELETE FROM vwFattureIva WHERE FatturaId = 'F2026-1';
 DELETE FROM vwFattureScadenze WHERE FatturaId = 'F2026-1';

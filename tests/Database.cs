@@ -6,7 +6,7 @@ using Npgsql;
 namespace Tests
 {
     /// <summary>
-    /// Loads 001's schema and the sample invoice once into the PostgreSQL that test.sh starts.
+    /// Loads Absolute.FatturaElettronica's schema and the sample invoice once into the PostgreSQL that test.sh starts.
     /// </summary>
     public static class Database
     {

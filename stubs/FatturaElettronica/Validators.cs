@@ -1,5 +1,5 @@
 // Stand-in for the FatturaElettronica library (no registry here serves it): the rules of the ordinary
-// invoice that cover what 001's generator fills.
+// invoice that cover what Absolute.FatturaElettronica's generator fills.
 using FatturaElettronica.Common;
 using FatturaElettronica.Ordinaria;
 using FatturaElettronica.Ordinaria.FatturaElettronicaBody;

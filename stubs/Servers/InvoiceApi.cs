@@ -1,5 +1,6 @@
-// Stand-in for the external e-invoicing web API (External/ routes) that 002's InvoiceHelper calls:
-// keeps transmitted invoices in memory and answers with 002's own response types.
+// Stand-in for the external e-invoicing web API (External/ routes) that JalnoRo.External's
+// InvoiceHelper calls: keeps transmitted invoices in memory and answers with JalnoRo.External's own
+// response types.
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -1,6 +1,6 @@
 // Stand-in for two servers this machine can't reach: the EU VIES checkVat SOAP service (Vies.cs) and
-// the external e-invoicing web API that 002's InvoiceHelper calls (InvoiceApi.cs). Both listen on one
-// HttpListener prefix on 127.0.0.1.
+// the external e-invoicing web API that JalnoRo.External's InvoiceHelper calls (InvoiceApi.cs). Both
+// listen on one HttpListener prefix on 127.0.0.1.
 using System;
 using System.IO;
 using System.Net;
