@@ -1,6 +1,8 @@
 using Absolute.FatturaElettronica.Dapper;
+using Absolute.FatturaElettronica.Data;
 using Absolute.FatturaElettronica.Models;
 using FatturaElettronica.Common;
+using FatturaElettronica.Defaults;
 using FatturaElettronica.Ordinaria;
 using FatturaElettronica.Ordinaria.FatturaElettronicaBody;
 using FatturaElettronica.Ordinaria.FatturaElettronicaBody.DatiBeniServizi;
@@ -50,8 +52,7 @@ namespace Absolute.FatturaElettronica
         {
             try
             {
-                InvoiceGeneratorResponse response = GenerateInvoiceXmlInternal(invoiceId, progressivoInvio, ignoreValidation, afterDataRead);
-                return response;
+                return GenerateInvoiceXmlInternal(invoiceId, progressivoInvio, ignoreValidation, afterDataRead);
             }
             catch (Exception ex)
             {
@@ -180,7 +181,7 @@ namespace Absolute.FatturaElettronica
             fattura.FatturaElettronicaHeader.DatiTrasmissione.IdTrasmittente.IdPaese = trasmittentePaese;
             fattura.FatturaElettronicaHeader.DatiTrasmissione.IdTrasmittente.IdCodice = trasmittenteCodice;
             // Only a known code may replace the format that CreateInstance chose for the instance.
-            if (headInvoice.FatturaFormatoTrasmissioneId == "FPA12" || headInvoice.FatturaFormatoTrasmissioneId == "FPR12")
+            if (headInvoice.FatturaFormatoTrasmissioneId == FormatoTrasmissione.PubblicaAmministrazione || headInvoice.FatturaFormatoTrasmissioneId == FormatoTrasmissione.Privati)
                 fattura.FatturaElettronicaHeader.DatiTrasmissione.FormatoTrasmissione = headInvoice.FatturaFormatoTrasmissioneId;
             fattura.FatturaElettronicaHeader.DatiTrasmissione.CodiceDestinatario = headInvoice.FatturaCodiceDestinatario;
             fattura.FatturaElettronicaHeader.DatiTrasmissione.PECDestinatario = headInvoice.FatturaPecDestinatario;
@@ -337,7 +338,7 @@ namespace Absolute.FatturaElettronica
             {
                 var importoEnasarco = headInvoice.FatturaEnasarcoImporto.GetValueOrDefault();
                 var primaRiga = invoiceBody.DatiBeniServizi.DettaglioLinee.First();
-                var altriDatiGestionali = new global::FatturaElettronica.Ordinaria.FatturaElettronicaBody.DatiBeniServizi.AltriDatiGestionali
+                var altriDatiGestionali = new AltriDatiGestionali
                 {
                     TipoDato = "CASSA-PREV",
                     RiferimentoTesto = "TC07 - ENASARCO",
@@ -346,7 +347,7 @@ namespace Absolute.FatturaElettronica
                 // Keeps any data already on the line, such as an INTENTO entry, and appends after
                 // it.
                 if (primaRiga.AltriDatiGestionali == null)
-                    primaRiga.AltriDatiGestionali = new System.Collections.Generic.List<global::FatturaElettronica.Ordinaria.FatturaElettronicaBody.DatiBeniServizi.AltriDatiGestionali>
+                    primaRiga.AltriDatiGestionali = new List<AltriDatiGestionali>
                     {
                         altriDatiGestionali
                     };
@@ -378,24 +379,24 @@ namespace Absolute.FatturaElettronica
         /// </summary>
         private void FillDocumentiCollegati(IList<FatturaDocumentoCollegatoView> docs, FatturaElettronicaBody invoiceBody)
         {
-            invoiceBody.DatiGenerali.DatiOrdineAcquisto = docs.Where(el => el.TipoDocumentoCollegatoId == "ORD")
+            invoiceBody.DatiGenerali.DatiOrdineAcquisto = docs.Where(el => el.TipoDocumentoCollegatoId == TipiDocumentoCollegatoData.OrdineAcquisto)
                 .Select(FillDatiDocumento<DatiOrdineAcquisto>).ToList();
-            invoiceBody.DatiGenerali.DatiContratto = docs.Where(el => el.TipoDocumentoCollegatoId == "CON")
+            invoiceBody.DatiGenerali.DatiContratto = docs.Where(el => el.TipoDocumentoCollegatoId == TipiDocumentoCollegatoData.Contratto)
                 .Select(FillDatiDocumento<DatiContratto>).ToList();
-            invoiceBody.DatiGenerali.DatiConvenzione = docs.Where(el => el.TipoDocumentoCollegatoId == "COV")
+            invoiceBody.DatiGenerali.DatiConvenzione = docs.Where(el => el.TipoDocumentoCollegatoId == TipiDocumentoCollegatoData.Convenzione)
                 .Select(FillDatiDocumento<DatiConvenzione>).ToList();
-            invoiceBody.DatiGenerali.DatiRicezione = docs.Where(el => el.TipoDocumentoCollegatoId == "RIC")
+            invoiceBody.DatiGenerali.DatiRicezione = docs.Where(el => el.TipoDocumentoCollegatoId == TipiDocumentoCollegatoData.Ricezione)
                 .Select(FillDatiDocumento<DatiRicezione>).ToList();
-            invoiceBody.DatiGenerali.DatiFattureCollegate = docs.Where(el => el.TipoDocumentoCollegatoId == "FAC")
+            invoiceBody.DatiGenerali.DatiFattureCollegate = docs.Where(el => el.TipoDocumentoCollegatoId == TipiDocumentoCollegatoData.FatturaCollegata)
                 .Select(FillDatiDocumento<DatiFattureCollegate>).ToList();
-            invoiceBody.DatiGenerali.DatiDDT = docs.Where(el => el.TipoDocumentoCollegatoId == "DDT")
+            invoiceBody.DatiGenerali.DatiDDT = docs.Where(el => el.TipoDocumentoCollegatoId == TipiDocumentoCollegatoData.DDT)
                 .Select(el => new DatiDDT
                 {
                     RiferimentoNumeroLinea = FillRifNumeroLineaDocumento(el.RiferimentoNumeroLinea),
                     NumeroDDT = el.IdDocumento,
                     DataDDT = el.Data.GetValueOrDefault()
                 }).ToList();
-            invoiceBody.DatiGenerali.DatiSAL = docs.Where(el => el.TipoDocumentoCollegatoId == "SAL")
+            invoiceBody.DatiGenerali.DatiSAL = docs.Where(el => el.TipoDocumentoCollegatoId == TipiDocumentoCollegatoData.SAL)
                 .Select(el => new DatiSAL
                 {
                     RiferimentoFase = FillRifNumeroLineaDocumento(el.RiferimentoNumeroLinea).FirstOrDefault()
@@ -404,7 +405,7 @@ namespace Absolute.FatturaElettronica
 
         private TType FillDatiDocumento<TType>(FatturaDocumentoCollegatoView el) where TType : DatiDocumento, new()
         {
-            var res = new TType()
+            return new TType()
             {
                 RiferimentoNumeroLinea = FillRifNumeroLineaDocumento(el.RiferimentoNumeroLinea),
                 IdDocumento = el.IdDocumento,
@@ -414,7 +415,6 @@ namespace Absolute.FatturaElettronica
                 CodiceCIG = el.CodiceCIG,
                 CodiceCUP = el.CodiceCUP
             };
-            return res;
         }
 
         /// <summary>
@@ -442,7 +442,7 @@ namespace Absolute.FatturaElettronica
         {
             foreach (var attachment in attachments)
             {
-                invoiceBody.Allegati.Add(new global::FatturaElettronica.Common.Allegati
+                invoiceBody.Allegati.Add(new Allegati
                 {
                     NomeAttachment = attachment.NomeAttachment,
                     DescrizioneAttachment = attachment.DescrizioneAttachment,
@@ -457,21 +457,21 @@ namespace Absolute.FatturaElettronica
         /// Maps the transmission format code to library defaults. Anything other than "FPA12",
         /// including null, is treated as private.
         /// </summary>
-        private global::FatturaElettronica.Defaults.Instance GetFormatoTrasmissione(string formatoTrasmissioneId)
+        private Instance GetFormatoTrasmissione(string formatoTrasmissioneId)
         {
-            global::FatturaElettronica.Defaults.Instance formatoTrasmissione;
+            Instance formatoTrasmissione;
             switch (formatoTrasmissioneId)
             {
-                case "FPA12":
-                    formatoTrasmissione = global::FatturaElettronica.Defaults.Instance.PubblicaAmministrazione;
+                case FormatoTrasmissione.PubblicaAmministrazione:
+                    formatoTrasmissione = Instance.PubblicaAmministrazione;
                     break;
 
-                case "FPR12":
-                    formatoTrasmissione = global::FatturaElettronica.Defaults.Instance.Privati;
+                case FormatoTrasmissione.Privati:
+                    formatoTrasmissione = Instance.Privati;
                     break;
 
                 default:
-                    formatoTrasmissione = global::FatturaElettronica.Defaults.Instance.Privati;
+                    formatoTrasmissione = Instance.Privati;
                     break;
             }
 
@@ -518,13 +518,11 @@ namespace Absolute.FatturaElettronica
 
         private DatiBeniServizi FillDatiBeniServizi(FatturaView headInvoice, IList<FatturaRigaView> rowsInvoice, IList<FatturaIvaView> vatInvoice, decimal ivaPrevidenziale, string naturaPrevidenziale)
         {
-            var res = new DatiBeniServizi()
+            return new DatiBeniServizi()
             {
                 DettaglioLinee = FillDettaglioLinee(headInvoice, rowsInvoice),
                 DatiRiepilogo = FillDatiRiepilogo(headInvoice, vatInvoice)
             };
-
-            return res;
         }
 
         /// <summary>
@@ -628,7 +626,7 @@ namespace Absolute.FatturaElettronica
         /// </summary>
         private List<DatiRiepilogo> FillDatiRiepilogo(FatturaView headInvoice, IList<FatturaIvaView> vatInvoice)
         {
-            var res = vatInvoice.Select(el => new DatiRiepilogo
+            return vatInvoice.Select(el => new DatiRiepilogo
             {
                 AliquotaIVA = el.Aliquota,
                 Natura = el.Aliquota == 0 ? el.NaturaId : null,
@@ -640,15 +638,13 @@ namespace Absolute.FatturaElettronica
                 RiferimentoNormativo = el.Aliquota == 0 ? el.DescrizioneIva : null
             })
             .ToList();
-
-            return res;
         }
 
         private List<DatiPagamento> FillDatiPagamento(FatturaView headInvoice, IList<FatturaScadenzaView> paymentsInvoice)
         {
             // With no instalments, no payment block is emitted at all.
             if (!paymentsInvoice.Any()) return new List<DatiPagamento>();
-            var datiPagamento = new List<DatiPagamento> {
+            return new List<DatiPagamento> {
                 new DatiPagamento {
                     // Since the empty case has already returned, one instalment gives "TP02" and
                     // two or more give "TP01".
@@ -667,7 +663,6 @@ namespace Absolute.FatturaElettronica
                     }).ToList()
                 }
             };
-            return datiPagamento;
         }
 
         #endregion

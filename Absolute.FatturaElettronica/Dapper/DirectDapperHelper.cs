@@ -37,9 +37,7 @@ namespace Absolute.FatturaElettronica.Dapper
             if (string.IsNullOrEmpty(connectionString))
                 throw new ArgumentNullException("MainConnectionString non specificata");
 
-            IDbConnection conn = new TTypeDatabase { ConnectionString = connectionString };
-
-            return conn;
+            return new TTypeDatabase { ConnectionString = connectionString };
         }
 
         /// <summary>

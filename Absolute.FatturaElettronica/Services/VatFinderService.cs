@@ -123,8 +123,8 @@ namespace Absolute.FatturaElettronica.Services
                 SendTimeout = new TimeSpan(0, 0, timeOutMinutes, timeOutSeconds),
                 OpenTimeout = new TimeSpan(0, 0, timeOutMinutes, timeOutSeconds),
                 CloseTimeout = new TimeSpan(0, 0, timeOutMinutes, timeOutSeconds),
-                MaxReceivedMessageSize = 2147483647,
-                MaxBufferPoolSize = 2147483647,
+                MaxReceivedMessageSize = int.MaxValue,
+                MaxBufferPoolSize = int.MaxValue,
                 ReaderQuotas =
                     {
                         MaxDepth = 128,
@@ -143,9 +143,7 @@ namespace Absolute.FatturaElettronica.Services
 
             var myChannelFactory = new ChannelFactory<TInterface>(binding, myEndpoint);
 
-            TInterface client = default(TInterface);
-
-            client = myChannelFactory.CreateChannel();
+            TInterface client = myChannelFactory.CreateChannel();
 
             // If the action throws, the channel and the factory are aborted and the exception
             // passes on; the Close calls below are then skipped.
