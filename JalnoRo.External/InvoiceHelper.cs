@@ -31,7 +31,7 @@ namespace JalnoRo.External
             try
             {
                 // Serializing can throw too: an unset date east of UTC falls below DateTime.MinValue.
-                string requestString = JalnoRo.External.JsonSerializer.Serialize(request);
+                string requestString = JsonSerializer.Serialize(request);
                 StringContent requestContent = new StringContent(requestString, UTF8Encoding.UTF8, "application/json");
                 // Blocks on the task with Result; a failed send surfaces as an exception and lands
                 // in the catch below.
@@ -39,7 +39,7 @@ namespace JalnoRo.External
                 string responseString = response.Content.ReadAsStringAsync().Result;
                 // The HTTP status is not checked, so an error body is simply deserialized into the
                 // same response type.
-                webApiResponse = JalnoRo.External.JsonSerializer.DeserializeJsonDatetimeSafe<GetInvoicesExternalWebApiResponse>(responseString);
+                webApiResponse = JsonSerializer.DeserializeJsonDatetimeSafe<GetInvoicesExternalWebApiResponse>(responseString);
                 // Each InvoiceXml arrives as Base64 of a 4-byte length prefix plus GZip data, the
                 // format StringCompressorHelper produces.
                 webApiResponse.Results.ForEach(el => 
@@ -79,11 +79,11 @@ namespace JalnoRo.External
 
             try
             {
-                string requestString = JalnoRo.External.JsonSerializer.Serialize(request);
+                string requestString = JsonSerializer.Serialize(request);
                 StringContent requestContent = new StringContent(requestString, UTF8Encoding.UTF8, "application/json");
                 var response = client.PostAsync("GetInvoicesEntities", requestContent).Result;
                 string responseString = response.Content.ReadAsStringAsync().Result;
-                webApiResponse = JalnoRo.External.JsonSerializer.DeserializeJsonDatetimeSafe<Models.GetInvoicesEntitiesExternalWebApiResponse>(responseString);
+                webApiResponse = JsonSerializer.DeserializeJsonDatetimeSafe<Models.GetInvoicesEntitiesExternalWebApiResponse>(responseString);
                 webApiResponse.SetSuccessCheck();
             }
             catch (Exception ex)
@@ -116,7 +116,7 @@ namespace JalnoRo.External
             {
                 InvoiceBase64GZipped = invoiceContentCompressed
             };
-            string requestString = JalnoRo.External.JsonSerializer.Serialize(request);
+            string requestString = JsonSerializer.Serialize(request);
             StringContent requestContent = new StringContent(requestString, UTF8Encoding.UTF8, "application/json");
 
             SendInvoiceExternalWebApiResponse webApiResponse = new SendInvoiceExternalWebApiResponse();
@@ -125,7 +125,7 @@ namespace JalnoRo.External
             {
                 var response = client.PostAsync("TransmitInvoice", requestContent).Result;
                 string responseString = response.Content.ReadAsStringAsync().Result;
-                webApiResponse = JalnoRo.External.JsonSerializer.DeserializeJsonDatetimeSafe<SendInvoiceExternalWebApiResponse>(responseString);
+                webApiResponse = JsonSerializer.DeserializeJsonDatetimeSafe<SendInvoiceExternalWebApiResponse>(responseString);
                 webApiResponse.SetSuccessCheck();
             }
             catch (Exception ex)
@@ -143,7 +143,7 @@ namespace JalnoRo.External
         /// </summary>
         public static string ApiBaseUrl()
         {
-            string apiBaseUrlSettings = System.Configuration.ConfigurationManager.AppSettings.Get("JalnoRoApiBaseUrl");
+            string apiBaseUrlSettings = ConfigurationManager.AppSettings.Get("JalnoRoApiBaseUrl");
             if (string.IsNullOrEmpty(apiBaseUrlSettings))
             {
                 apiBaseUrlSettings = "https://api.einvoice.example/Api/";
@@ -177,7 +177,7 @@ namespace JalnoRo.External
                 InvoiceId = invoiceId,
                 InvoiceFromDate = invoiceFromDate
             };
-            string requestString = JalnoRo.External.JsonSerializer.Serialize(request);
+            string requestString = JsonSerializer.Serialize(request);
             StringContent requestContent = new StringContent(requestString, UTF8Encoding.UTF8, "application/json");
 
             GetInvoiceStatusExternalWebApiResponse webApiResponse = new GetInvoiceStatusExternalWebApiResponse();
@@ -186,7 +186,7 @@ namespace JalnoRo.External
             {
                 var response = client.PostAsync("GetInvoiceStatus", requestContent).Result;
                 string responseString = response.Content.ReadAsStringAsync().Result;
-                webApiResponse = JalnoRo.External.JsonSerializer.DeserializeJsonDatetimeSafe<GetInvoiceStatusExternalWebApiResponse>(responseString);
+                webApiResponse = JsonSerializer.DeserializeJsonDatetimeSafe<GetInvoiceStatusExternalWebApiResponse>(responseString);
                 webApiResponse.SetSuccessCheck();
             }
             catch (Exception ex)

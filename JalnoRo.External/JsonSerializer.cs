@@ -44,9 +44,7 @@ namespace JalnoRo.External
         {
             var JavaScriptSerializer = new System.Web.Script.Serialization.JavaScriptSerializer();
             JavaScriptSerializer.MaxJsonLength = Int32.MaxValue;
-            var objectResult = JavaScriptSerializer.Deserialize<T>(aJSON);
-
-            return objectResult;
+            return JavaScriptSerializer.Deserialize<T>(aJSON);
         }
         #endregion
     }

@@ -29,12 +29,10 @@ namespace JalnoRo.External.Models
 
         public static TReturnType CreateSuccess<TReturnType>() where TReturnType : ExternalWebApiResponse, new()
         {
-            TReturnType returnResponse = new TReturnType()
+            return new TReturnType()
             {
                 Success = new ExternalSuccessWebApi()
             };
-
-            return returnResponse;
         }
         public static ExternalWebApiResponse CreateSuccess()
         {
@@ -110,12 +108,10 @@ namespace JalnoRo.External.Models
         }
         public static TReturnType CreateErrorEmpty<TReturnType>() where TReturnType : ExternalWebApiResponse, new()
         {
-            TReturnType returnResponse = new TReturnType()
+            return new TReturnType()
             {
                 Success = null
             };
-
-            return returnResponse;
         }
         #endregion
     }

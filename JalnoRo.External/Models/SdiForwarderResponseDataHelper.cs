@@ -42,7 +42,7 @@ namespace JalnoRo.External.Models
             sbData.AppendLine($"SdiForwarderName:{data.SdiForwarderName}");
             // The value is converted to UTC before it is printed with the 24-hour "HH" and the
             // literal "UTC".
-            sbData.AppendLine($"SdiForwarderDataTrasmissione:{(data.SdiForwarderDataTrasmissione.HasValue && data.SdiForwarderDataTrasmissione.HasValue ? data.SdiForwarderDataTrasmissione.Value.ToUniversalTime().ToString("dd/MM/yyyy HH:mm:ss.fff UTC", System.Globalization.CultureInfo.InvariantCulture) : "none")}");
+            sbData.AppendLine($"SdiForwarderDataTrasmissione:{(data.SdiForwarderDataTrasmissione.HasValue ? data.SdiForwarderDataTrasmissione.Value.ToUniversalTime().ToString("dd/MM/yyyy HH:mm:ss.fff UTC", System.Globalization.CultureInfo.InvariantCulture) : "none")}");
             sbData.AppendLine($"SdiForwarderIdFattura:{data.SdiForwarderIdFattura}");
             sbData.AppendLine($"SdiForwarderIdUpload:{data.SdiForwarderIdUpload}");
             sbData.AppendLine($"SdiForwarderKey:{data.SdiForwarderKey}");
