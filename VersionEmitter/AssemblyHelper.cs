@@ -18,8 +18,7 @@ namespace VersionEmitter
             try
             {
                 byte[] bytes = File.ReadAllBytes(fileExe);
-                Assembly assembly = Assembly.Load(bytes);
-                return assembly;
+                return Assembly.Load(bytes);
             }
             catch (Exception ex)
             {
@@ -36,8 +35,7 @@ namespace VersionEmitter
             Assembly assembly = ReadAssembly(fileExe);
             // With the fallback this never fails to load, but it may report this assembly's own
             // version rather than the file's.
-            string version = assembly.GetName().Version.ToString();
-            return version;
+            return assembly.GetName().Version.ToString();
         }
     }
 }

@@ -73,7 +73,7 @@ namespace VersionEmitter
         {
             // The module file name matches the assembly file name, so both are saved as one
             // single-file executable.
-            return _assemblyBuilder.DefineDynamicModule("Class1.mod", _exeName, false);
+            return builder.DefineDynamicModule("Class1.mod", _exeName, false);
         }
 
         private TypeBuilder CreateTypeBuilder(ModuleBuilder builder)
