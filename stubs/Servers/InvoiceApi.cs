@@ -31,18 +31,18 @@ namespace StandIn
         public string Answer(string route, string requestToken, string body)
         {
             if (requestToken != token)
-                return JalnoRo.External.JsonSerializer.Serialize(ExternalWebApiResponseHelper.CreateError("TOKEN", "Token non valido"));
+                return JsonSerializer.Serialize(ExternalWebApiResponseHelper.CreateError("TOKEN", "Token non valido"));
             lock (invoices)
             {
                 switch (route)
                 {
                     case "TransmitInvoice":
-                        return JalnoRo.External.JsonSerializer.Serialize(Transmit(JalnoRo.External.JsonSerializer.Deserialize<SendInvoiceRequest>(body)));
+                        return JsonSerializer.Serialize(Transmit(JsonSerializer.Deserialize<SendInvoiceRequest>(body)));
                     case "GetInvoiceStatus":
-                        var statusRequest = JalnoRo.External.JsonSerializer.Deserialize<GetInvoiceStatusRequest>(body);
+                        var statusRequest = JsonSerializer.Deserialize<GetInvoiceStatusRequest>(body);
                         var status = Select(statusRequest.InvoiceId, null, null);
                         if (status == null)
-                            return JalnoRo.External.JsonSerializer.Serialize(ExternalWebApiResponseHelper.CreateError("NOTFOUND", "Fattura non trovata: " + statusRequest.InvoiceId));
+                            return JsonSerializer.Serialize(ExternalWebApiResponseHelper.CreateError("NOTFOUND", "Fattura non trovata: " + statusRequest.InvoiceId));
                         var statusResponse = ExternalWebApiResponseHelper.CreateSuccess<JalnoRo.External.Models.GetInvoiceStatusExternalWebApiResponse>();
                         foreach (var el in status)
                         {
@@ -56,20 +56,20 @@ namespace StandIn
                             result.CopySdiForwarderDataFrom(el.Result);
                             statusResponse.Results.Add(result);
                         }
-                        return JalnoRo.External.JsonSerializer.Serialize(statusResponse);
+                        return JsonSerializer.Serialize(statusResponse);
                     case "GetInvoices":
-                        var invoicesRequest = JalnoRo.External.JsonSerializer.Deserialize<GetInvoicesRequest>(body);
+                        var invoicesRequest = JsonSerializer.Deserialize<GetInvoicesRequest>(body);
                         var found = Select(invoicesRequest.InvoiceId, invoicesRequest.InvoiceFromDate, null) ?? new List<Stored>();
                         var invoicesResponse = ExternalWebApiResponseHelper.CreateSuccess<JalnoRo.External.GetInvoicesExternalWebApiResponse>();
                         invoicesResponse.Results.AddRange(found.Select(el => el.Result));
-                        return JalnoRo.External.JsonSerializer.Serialize(invoicesResponse);
+                        return JsonSerializer.Serialize(invoicesResponse);
                     case "GetInvoicesEntities":
-                        var entitiesRequest = JalnoRo.External.JsonSerializer.Deserialize<GetInvoicesEntitiesRequest>(body);
+                        var entitiesRequest = JsonSerializer.Deserialize<GetInvoicesEntitiesRequest>(body);
                         var entitiesResponse = ExternalWebApiResponseHelper.CreateSuccess<JalnoRo.External.Models.GetInvoicesEntitiesExternalWebApiResponse>();
                         entitiesResponse.Results.AddRange(Select(null, entitiesRequest.InvoiceFromDate, entitiesRequest.InvoiceToDate).Select(ToModel));
-                        return JalnoRo.External.JsonSerializer.Serialize(entitiesResponse);
+                        return JsonSerializer.Serialize(entitiesResponse);
                     default:
-                        return JalnoRo.External.JsonSerializer.Serialize(ExternalWebApiResponseHelper.CreateError("ROUTE", "Metodo sconosciuto: " + route));
+                        return JsonSerializer.Serialize(ExternalWebApiResponseHelper.CreateError("ROUTE", "Metodo sconosciuto: " + route));
                 }
             }
         }
